@@ -137,6 +137,18 @@ public class LobbyManager : MonoBehaviour
 			creditBuy.gameObject.SetActive(false);
 		}
 
+		coinBuy.GetComponentInChildren<Text>().text = characterList[characterIndex].GetComponent<CharacterInLobby>().goldPrice.ToString();
+		if(iap.IsInitialized())
+		{
+			creditBuy.GetComponentInChildren<Text>().gameObject.SetActive(true);
+			creditBuy.GetComponentInChildren<Text>().text = characterList[characterIndex].GetComponent<CharacterInLobby>().creditPrice;
+		}else
+		{
+			creditBuy.GetComponentInChildren<Text>().gameObject.SetActive(false);
+		}
+
+		// Red when the gold is short, white again when it is enough.
+		coinBuy.GetComponentInChildren<Text>().color = (Database.AccountGold(account) < characterList[characterIndex].GetComponent<CharacterInLobby>().goldPrice) ? Color.red : Color.white;
 
 	}
 
@@ -155,23 +167,6 @@ public class LobbyManager : MonoBehaviour
 		next.GetComponent<Animation>().Play();
 		
 		characterName.text = character[characterIndex].name.Remove(character[characterIndex].name.Length - 5 );
-		coinBuy.GetComponentInChildren<Text>().text = characterList[characterIndex].GetComponent<CharacterInLobby>().goldPrice.ToString();
-		if(iap.IsInitialized())
-		{
-			creditBuy.GetComponentInChildren<Text>().gameObject.SetActive(true);
-			creditBuy.GetComponentInChildren<Text>().text = characterList[characterIndex].GetComponent<CharacterInLobby>().creditPrice;
-		}else
-		{
-			creditBuy.GetComponentInChildren<Text>().gameObject.SetActive(false);
-		}
-		
-
-		// Only turns the price red; nothing here resets it, so the colour carries over to later
-		// characters.
-		if(Database.AccountGold(account) < characterList[characterIndex].GetComponent<CharacterInLobby>().goldPrice)
-		{
-			coinBuy.GetComponentInChildren<Text>().color = Color.red;
-		}
 	}
 
 	public void PreviousCharacter()
@@ -298,10 +293,10 @@ public class LobbyManager : MonoBehaviour
 	public string inputValidate(string username)
 	{
 		string _result = "success";
-		// Valid names are 6 to 10 characters long; the message mentions only the lower bound.
+		// Valid names are 6 to 10 characters long.
 		if(username.Length < 6 || username.Length > 10)
 		{
-			_result = "username must be at least 6 characters long";
+			_result = "username must be 6 to 10 characters long";
 			return _result;
 		}else if(username == accountName.text)
 		{
