@@ -2,7 +2,7 @@
 // No network and no ads.
 namespace GoogleMobileAds.Api
 {
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Bottom }
 
     public class AdSize
     {

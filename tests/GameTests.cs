@@ -158,7 +158,7 @@ public class GameTests : StartTests
         Run("at 0 -30", "wait 200");
         float low = CameraY;
         Run("wait 10");
-        Assert.True(low <= 1 && CameraY == low);
+        Assert.True(low > -1 && CameraY == low);
     }
 
     [Fact]

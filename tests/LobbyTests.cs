@@ -10,14 +10,18 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>Runs the start as a player would: commands, then what the scene shows.</summary>
-public abstract class StartTests
+public abstract class StartTests : IDisposable
 {
+    readonly string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString());
+
     protected StartTests()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString());
+        Application.persistentDataPath = data;
         UnityPurchasing.approve = false;
         Program.Start();
     }
+
+    public void Dispose() => Directory.Delete(data, true);
 
     protected static string Run(params string[] commands)
     {
