@@ -39,16 +39,16 @@ public static class Program
     /// <summary>One frame: the ground holds the hero it touches until the hero moves up off it.</summary>
     public static void Frame()
     {
+        var body = Hero?.GetComponent<Rigidbody>();
         foreach (var ground in touching.ToList())
         {
-            var body = Hero?.GetComponent<Rigidbody>();
             if (body == null || body.velocity.y > 0 || !ground.activeInHierarchy)
             {
                 Leave(ground);
                 continue;
             }
             body.velocity = new Vector3(body.velocity.x, 0, body.velocity.z);
-            Hero.SendMessage("OnCollisionStay", new Collision(ground));
+            body.gameObject.SendMessage("OnCollisionStay", new Collision(ground));
         }
         var scene = PlayerLoop.scene;
         PlayerLoop.Frame();
@@ -111,8 +111,9 @@ public static class Program
                     Land(ground);
                     break;
                 case "leave":
-                    if (!touching.Contains(GameObject.Find(rest))) return "the hero is not on " + rest;
-                    Leave(GameObject.Find(rest));
+                    var left = GameObject.Find(rest);
+                    if (!touching.Contains(left)) return "the hero is not on " + rest;
+                    Leave(left);
                     break;
                 case "pick":
                     var item = GameObject.FindGameObjectWithTag(rest);

@@ -15,14 +15,21 @@ public static class Database
         get { return Path.Combine(Application.persistentDataPath, "Database.db"); }
     }
 
+    // The file whose tables are known to exist; a new path gets them created again.
+    static string tablesIn;
+
     static SqliteCommand Command(string sql, object[] values)
     {
         SqliteConnection connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = PathDB, Pooling = false }.ToString());
         connection.Open();
         SqliteCommand command = connection.CreateCommand();
-        command.CommandText = "CREATE TABLE IF NOT EXISTS Account (account TEXT PRIMARY KEY, password TEXT, name TEXT, gold INTEGER, loggedIn INTEGER);"
-            + "CREATE TABLE IF NOT EXISTS Character (name TEXT, account TEXT, class TEXT, level INTEGER, exp INTEGER, PRIMARY KEY (name, account));";
-        command.ExecuteNonQuery();
+        if (tablesIn != PathDB)
+        {
+            command.CommandText = "CREATE TABLE IF NOT EXISTS Account (account TEXT PRIMARY KEY, password TEXT, name TEXT, gold INTEGER, loggedIn INTEGER);"
+                + "CREATE TABLE IF NOT EXISTS Character (name TEXT, account TEXT, class TEXT, level INTEGER, exp INTEGER, PRIMARY KEY (name, account));";
+            command.ExecuteNonQuery();
+            tablesIn = PathDB;
+        }
         command.CommandText = sql;
         for (int i = 0; i < values.Length; i++)
         {
