@@ -30,13 +30,13 @@ public class CameraShake : MonoBehaviour
     {
         if (shakeAmount > 0)
         {
-            Vector3 camPos = mainCam.transform.position;
+            Vector3 camPos = Vector3.zero;
             // Maps Random.value from 0..1 to -amt..+amt.
             float offsetX = Random.value * shakeAmount * 2 - shakeAmount;
             float offsetY = Random.value * shakeAmount * 2 - shakeAmount;
             camPos.x += offsetX;
             camPos.y += offsetY;
-            mainCam.transform.position = camPos;
+            mainCam.transform.localPosition = camPos;
         }
     }
 

@@ -135,6 +135,7 @@ public class Character : MonoBehaviour
             {
                 state = (int)CharacterState.Normal;
                 stateTime = 0;
+                transform.parent = null;
                 // Puts the jump-power effect back where it was before Damaged moved and turned it.
                 jumpPowerUpFx.transform.rotation = Quaternion.Euler(0, 0, 0);
                 jumpPowerUpFx.transform.localPosition = new Vector3(0, 1f, 0);
@@ -166,6 +167,10 @@ public class Character : MonoBehaviour
         if (shield > 0)
         {
             shield -= Time.deltaTime;
+            if (shield <= 0)
+            {
+                shieldFx.gameObject.SetActive(false);
+            }
         }
 
         // The trail turns off only when the timer goes below zero; a timer that lands exactly on 0
@@ -358,6 +363,7 @@ public class Character : MonoBehaviour
         {
             // Same effect as ExtraJump: 12 + 5 = 17 upward speed with the defaults, and the Boost
             // state.
+            stateTime = 0;
             state = (int)CharacterState.Boost;
             rb.velocity = new Vector3(rb.velocity.x, jumpPower + jumpBoost, rb.velocity.z);
             anim.applyRootMotion = false;
@@ -448,6 +454,7 @@ public class Character : MonoBehaviour
 
     public void ExtraJump()
     {
+        stateTime = 0;
         state = (int)CharacterState.Boost;
         rb.velocity = new Vector3(rb.velocity.x, jumpPower + jumpBoost, rb.velocity.z);
         anim.applyRootMotion = false;
