@@ -101,7 +101,7 @@ public class Character : MonoBehaviour
         shieldFx.gameObject.SetActive(false);
 
         jumpPowerUpFx = GameObject.FindGameObjectWithTag("ElectricFx").GetComponent<ParticleSystem>();
-        jumpPowerUpFx.transform.parent = transform.transform;
+        jumpPowerUpFx.transform.parent = transform;
         jumpPowerUpFx.transform.rotation = transform.rotation;
         jumpPowerUpFx.gameObject.SetActive(false);
 
@@ -137,7 +137,7 @@ public class Character : MonoBehaviour
                 stateTime = 0;
                 transform.parent = null;
                 // Puts the jump-power effect back where it was before Damaged moved and turned it.
-                jumpPowerUpFx.transform.rotation = Quaternion.Euler(0, 0, 0);
+                jumpPowerUpFx.transform.rotation = Quaternion.identity;
                 jumpPowerUpFx.transform.localPosition = new Vector3(0, 1f, 0);
             }
         }
@@ -400,13 +400,13 @@ public class Character : MonoBehaviour
     private bool Is_Ground()
     {
         var bounds = col.bounds;
-        return Physics.CheckCapsule(bounds.center, new Vector3(bounds.center.x, bounds.center.y, bounds.center.z), col.radius,
+        return Physics.CheckCapsule(bounds.center, bounds.center, col.radius,
             groundLayer);
     }
 
     public void Defeat()
     {
-        rb.velocity = new Vector3(0, 0, 0);
+        rb.velocity = Vector3.zero;
         Quaternion turnChar = Quaternion.Euler(0, 180f, 0);
         transform.rotation = turnChar;
         anim.SetTrigger("Defeat");
@@ -417,7 +417,7 @@ public class Character : MonoBehaviour
 
     public void Death()
     {
-        rb.velocity = new Vector3(0, 0, 0);
+        rb.velocity = Vector3.zero;
         anim.SetTrigger("Death");
         anim.applyRootMotion = true;
         rb.isKinematic = true;
@@ -442,7 +442,7 @@ public class Character : MonoBehaviour
 
     public void Victory()
     {
-        rb.velocity = new Vector3(0, 0, 0);
+        rb.velocity = Vector3.zero;
         Quaternion turnChar = Quaternion.Euler(0, 180f, 0);
         transform.rotation = turnChar;
         anim.SetTrigger("Victory");
