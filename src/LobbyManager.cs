@@ -79,7 +79,6 @@ public class LobbyManager : MonoBehaviour
 
 	void DatabaseCheck()
 	{
-		string _pathDB = Database.PathDB;
 		// The account key is the first three characters of the OS string plus the device id, so
 		// the same device always maps to the same account.
 		account = SystemInfo.operatingSystem.Substring(0, 3) + SystemInfo.deviceUniqueIdentifier;
@@ -122,8 +121,7 @@ public class LobbyManager : MonoBehaviour
 	public void AvailableCharacter()
 	{
 		string _name = character[characterIndex].name.Remove(character[characterIndex].name.Length - 5);
-		Dictionary<string, string> _chars = new Dictionary<string, string>();
-		_chars = Database.CharactersForAccount(account);
+		Dictionary<string, string> _chars = Database.CharactersForAccount(account);
 
 		if(!_chars.ContainsKey(_name))
 		{
